@@ -110,7 +110,7 @@ public static class Assets
 	/// <summary>
 	/// Each costs 2 WhiteMarble_RS.
 	/// </summary>
-	private static Dictionary<string, string> contre = new()
+	private static Dictionary<string, string> counterforts = new()
 	{
 		["piece_white_marble_contreforce_1"] = "Wall Support",
 		["piece_white_marble_contreforce_2"] = "Wall Support",
@@ -357,7 +357,7 @@ public static class Assets
 		SetupBrazier();
 		SetupColumns();
 		SetupCounterforts();
-		SetupCorniches();
+		SetupCornices();
 		SetupDeco();
 		SetupFlats();
 		SetupPillars();
@@ -518,11 +518,11 @@ public static class Assets
 
 	private static void SetupCounterforts()
 	{
-		foreach (var c in contre)
+		foreach (var counterfort in counterforts)
 		{
-			var piece = new PieceManager.BuildPiece("white_castle_bundle", c.Key, "assets");
+			var piece = new PieceManager.BuildPiece("white_castle_bundle", counterfort.Key, "assets");
 
-			piece.Name.English(c.Value);
+			piece.Name.English(counterfort.Value);
 			piece.Description.English("");
 			piece.Category.Set("White Castle");
 			piece.Usage.Set(Piece.UsageTagFlags.UsableFromBoth);
@@ -554,7 +554,7 @@ public static class Assets
 		}
 	}
 
-	private static void SetupCorniches()
+	private static void SetupCornices()
 	{
 		foreach (var cornice in cornices)
 		{
@@ -594,11 +594,11 @@ public static class Assets
 
 	private static void SetupDeco()
 	{
-		foreach (var d in deco)
+		foreach (var decoration in deco)
 		{
-			var piece = new PieceManager.BuildPiece("white_castle_bundle", d.Key, "assets");
+			var piece = new PieceManager.BuildPiece("white_castle_bundle", decoration.Key, "assets");
 
-			piece.Name.English(d.Value);
+			piece.Name.English(decoration.Value);
 			piece.Description.English("");
 			piece.Category.Set("White Castle");
 			piece.Usage.Set(Piece.UsageTagFlags.UsableFromBoth);
