@@ -913,14 +913,14 @@ public static class Assets
 
 		// Snow melting, fireworks and the fire prefab come from fire_pit, and only when both
 		// fire_pit and the brazier carry a Fireplace.
-		if (PrefabManager.TryGetPrefab("fire_pit", out var source2) && source2.TryGetComponent(out Fireplace source3))
+		if (PrefabManager.TryGetPrefab("fire_pit", out var firePit) && firePit.TryGetComponent(out Fireplace firePitFireplace))
 		{
 			if (Assets.brazier.Prefab.TryGetComponent(out Fireplace target))
 			{
-				target.m_snowMelter = source3.m_snowMelter;
-				target.m_snowMelterInterval = source3.m_snowMelterInterval;
-				target.m_fireworkItemList = source3.m_fireworkItemList;
-				target.m_firePrefab = source3.m_firePrefab;
+				target.m_snowMelter = firePitFireplace.m_snowMelter;
+				target.m_snowMelterInterval = firePitFireplace.m_snowMelterInterval;
+				target.m_fireworkItemList = firePitFireplace.m_fireworkItemList;
+				target.m_firePrefab = firePitFireplace.m_firePrefab;
 			}
 		}
 
@@ -932,10 +932,10 @@ public static class Assets
 	private static void SetupFireplace(GameObject source, GameObject target)
 	{
 		// Nothing is copied unless both prefabs carry a Fireplace.
-		if (source.TryGetComponent(out Fireplace source2) && target.TryGetComponent(out Fireplace target2))
+		if (source.TryGetComponent(out Fireplace sourceFireplace) && target.TryGetComponent(out Fireplace targetFireplace))
 		{
-			target2.m_fuelItem = source2.m_fuelItem;
-			target2.m_fuelAddedEffects = source2.m_fuelAddedEffects;
+			targetFireplace.m_fuelItem = sourceFireplace.m_fuelItem;
+			targetFireplace.m_fuelAddedEffects = sourceFireplace.m_fuelAddedEffects;
 		}
 	}
 
@@ -946,22 +946,22 @@ public static class Assets
 		// "New/model" and "New/collider" in the source. Every coal child gets the source model's
 		// mesh and materials, and each one with a MeshCollider gets the source collider mesh.
 		var coal = target.transform.Find("coals");
-		var firepit = source.transform.Find("New/model");
-		var col = source.transform.Find("New/collider").GetComponent<MeshCollider>().sharedMesh;
-		if (firepit.TryGetComponent<MeshFilter>(out MeshFilter filter) && firepit.TryGetComponent<MeshRenderer>(out MeshRenderer mr))
+		var model = source.transform.Find("New/model");
+		var colliderMesh = source.transform.Find("New/collider").GetComponent<MeshCollider>().sharedMesh;
+		if (model.TryGetComponent<MeshFilter>(out MeshFilter modelFilter) && model.TryGetComponent<MeshRenderer>(out MeshRenderer modelRenderer))
 		{
 			for (var i = 0; i < coal.childCount; i++)
 			{
 				var child = coal.GetChild(i);
-				if (child.TryGetComponent<MeshFilter>(out MeshFilter filter2) && child.TryGetComponent<MeshRenderer>(out MeshRenderer renderer2))
+				if (child.TryGetComponent<MeshFilter>(out MeshFilter childFilter) && child.TryGetComponent<MeshRenderer>(out MeshRenderer childRenderer))
 				{
-					filter2.sharedMesh = filter.sharedMesh;
-					renderer2.sharedMaterials = mr.sharedMaterials;
+					childFilter.sharedMesh = modelFilter.sharedMesh;
+					childRenderer.sharedMaterials = modelRenderer.sharedMaterials;
 				}
 
-				if (child.TryGetComponent<MeshCollider>(out var mesh))
+				if (child.TryGetComponent<MeshCollider>(out var childCollider))
 				{
-					mesh.sharedMesh = col;
+					childCollider.sharedMesh = colliderMesh;
 				}
 			}
 		}
@@ -973,17 +973,17 @@ public static class Assets
 		// Both prefabs must have this path, with a ZSFX and an AudioSource on it. The clip array
 		// is shared by reference, not copied.
 		var firepitSfx = source.transform.Find("_enabled_high/sfx_fire_loop");
-		var tarSfx = target.transform.Find("_enabled_high/sfx_fire_loop");
+		var targetSfx = target.transform.Find("_enabled_high/sfx_fire_loop");
 
-		tarSfx.GetComponent<ZSFX>().m_audioClips = firepitSfx.GetComponent<ZSFX>().m_audioClips;
-		tarSfx.GetComponent<AudioSource>().outputAudioMixerGroup = firepitSfx.GetComponent<AudioSource>().outputAudioMixerGroup;
+		targetSfx.GetComponent<ZSFX>().m_audioClips = firepitSfx.GetComponent<ZSFX>().m_audioClips;
+		targetSfx.GetComponent<AudioSource>().outputAudioMixerGroup = firepitSfx.GetComponent<AudioSource>().outputAudioMixerGroup;
 	}
 
 	// Better particles
 	private static void SetupParticles(GameObject source, GameObject target)
 	{
 		var sourceParts = source.transform.Find("_enabled_high/Particles");
-		var tarParts = target.transform.Find("_enabled_high/Particles");
+		var targetParts = target.transform.Find("_enabled_high/Particles");
 
 		// Children are paired by index, so the target's Particles must hold at least as many
 		// children as the source's, in matching order. Pairs where either side lacks a Renderer
@@ -991,10 +991,10 @@ public static class Assets
 		for (var i = 0; i < sourceParts.childCount; i++)
 		{
 			var child = sourceParts.GetChild(i);
-			var child2 = tarParts.GetChild(i);
-			if (child.TryGetComponent<Renderer>(out Renderer renderer) && child2.TryGetComponent<Renderer>(out Renderer renderer2))
+			var targetChild = targetParts.GetChild(i);
+			if (child.TryGetComponent<Renderer>(out Renderer renderer) && targetChild.TryGetComponent<Renderer>(out Renderer targetRenderer))
 			{
-				renderer2.sharedMaterials = renderer.sharedMaterials;
+				targetRenderer.sharedMaterials = renderer.sharedMaterials;
 			}
 		}
 		// "_enabled_low/smok_small" must exist in both prefabs with a Renderer.
@@ -1005,9 +1005,9 @@ public static class Assets
 	{
 		if (item_loaded) return;
 
-		if (PrefabManager.TryGetPrefab("BlackMarble", out var go))
+		if (PrefabManager.TryGetPrefab("BlackMarble", out var blackMarble))
 		{
-			var clone = UnityEngine.Object.Instantiate(go, PrefabManager.root);
+			var clone = UnityEngine.Object.Instantiate(blackMarble, PrefabManager.root);
 			// Every piece recipe in this class asks for "WhiteMarble_RS" by name, so this name and
 			// those recipes must stay identical.
 			clone.name = "WhiteMarble_RS";
@@ -1049,9 +1049,9 @@ public static class Assets
 	{
 		var assetBundle = PiecePrefabManager.RegisterAssetBundle("white_castle_bundle", "assets");
 
-		foreach (var mName in materials)
+		foreach (var materialName in materials)
 		{
-			var material = assetBundle.LoadAsset<Material>(mName);
+			var material = assetBundle.LoadAsset<Material>(materialName);
 			var materialData = new MaterialData(material, MaterialReplacer.ShaderType.PieceShader);
 
 			materialData.floatProps["_Metallic"] = 0.5f;
@@ -1098,9 +1098,9 @@ public static class Assets
 		var white_hit = UnityEngine.Object.Instantiate(black_hit, PrefabManager.root);
 		white_hit.name = "vfx_WhiteMarbleHit";
 
-		var renderer2 = white_hit.transform.GetChild(0).gameObject.GetComponent<Renderer>();
+		var hitRenderer = white_hit.transform.GetChild(0).gameObject.GetComponent<Renderer>();
 
-		renderer2.sharedMaterial = white_marble_item;
+		hitRenderer.sharedMaterial = white_marble_item;
 
 		PrefabManager.Register(white_hit);
 
@@ -1214,28 +1214,28 @@ public static class Assets
 				wearntear.m_materialType = WearNTear.MaterialType.HardToBreak;
 
 				// Inherited name and description are cleared; the English name and empty
-				// description are set through piece3 below.
+				// description are set through buildPiece below.
 				piece.m_name = "";
 				piece.m_description = "";
 
 				PrefabManager.Register(instance);
 
 				// Built from the registered clone rather than from the add-on's bundle.
-				var piece3 = new PieceManager.BuildPiece(instance);
+				var buildPiece = new PieceManager.BuildPiece(instance);
 
-				piece3.Name.English(displayName);
-				piece3.Description.English("");
-				piece3.Category.Set("White Castle");
-				piece3.Crafting.Set(PieceManager.CraftingTable.StoneCutter);
+				buildPiece.Name.English(displayName);
+				buildPiece.Description.English("");
+				buildPiece.Category.Set("White Castle");
+				buildPiece.Crafting.Set(PieceManager.CraftingTable.StoneCutter);
 
 				// The white copy costs as many WhiteMarble_RS as the black piece's whole recipe
 				// has items, whatever those items were. For example, a black piece needing 6 of
 				// one item and 2 of another becomes 8 WhiteMarble_RS.
-				var reqrs = piece.m_resources.Sum(r => r.m_amount);
+				var totalAmount = piece.m_resources.Sum(r => r.m_amount);
 
-				piece3.RequiredItems.Add("WhiteMarble_RS", reqrs, true);
+				buildPiece.RequiredItems.Add("WhiteMarble_RS", totalAmount, true);
 
-				piece3.Snapshot(1.3f);
+				buildPiece.Snapshot(1.3f);
 			}
 		}
 
