@@ -1157,12 +1157,10 @@ public static class Assets
 
 								whitemarble.mainTexture = white_marble_texture;
 							}
-							{
-								// This assignment runs for every matching renderer, not only when
-								// the material was just made. The braces around it form a plain
-								// block, not an else branch.
-								renderer.sharedMaterial = whitemarble;
-							}
+
+							// This assignment runs for every matching renderer, not only when
+							// the material was just made.
+							renderer.sharedMaterial = whitemarble;
 							break;
 						case "blackmarble_worn":
 							if (whitemarble_worn == null)
@@ -1174,9 +1172,8 @@ public static class Assets
 
 								whitemarble_worn.mainTexture = white_marble_texture;
 							}
-							{
-								renderer.sharedMaterial = whitemarble_worn;
-							}
+
+							renderer.sharedMaterial = whitemarble_worn;
 							break;
 						case "blackmarble_movable":
 							if (whitemarble_movable == null)
@@ -1188,9 +1185,8 @@ public static class Assets
 
 								whitemarble_movable.mainTexture = white_marble_texture;
 							}
-							{
-								renderer.sharedMaterial = whitemarble_movable;
-							}
+
+							renderer.sharedMaterial = whitemarble_movable;
 							break;
 						default:
 							break;
