@@ -322,10 +322,10 @@ public static class Assets
 
 			piece.Snapshot(1.3f);
 
-			var piecePiece = piece.Prefab.GetComponent<Piece>();
+			var pieceComponent = piece.Prefab.GetComponent<Piece>();
 			var wearntear = piece.Prefab.GetComponent<WearNTear>();
 
-			piecePiece.m_placeEffect = new EffectListRef(new string[]
+			pieceComponent.m_placeEffect = new EffectListRef(new string[]
 			{
 				"vfx_Place_stone_wall_2x1",
 				"sfx_build_hammer_stone"
@@ -383,10 +383,10 @@ public static class Assets
 
 			piece.Snapshot(1.3f);
 
-			var piecePiece = piece.Prefab.GetComponent<Piece>();
+			var pieceComponent = piece.Prefab.GetComponent<Piece>();
 			var wearntear = piece.Prefab.GetComponent<WearNTear>();
 
-			piecePiece.m_placeEffect = new EffectListRef(new string[]
+			pieceComponent.m_placeEffect = new EffectListRef(new string[]
 			{
 				"vfx_Place_stone_wall_2x1",
 				"sfx_build_hammer_stone"
@@ -421,12 +421,12 @@ public static class Assets
 
 			piece.Snapshot(1.3f);
 
-			var piecePiece = piece.Prefab.GetComponent<Piece>();
+			var pieceComponent = piece.Prefab.GetComponent<Piece>();
 			var wearntear = piece.Prefab.GetComponent<WearNTear>();
 
 			wearntear.m_materialType = WearNTear.MaterialType.Metal;
 
-			piecePiece.m_placeEffect = new EffectListRef(new string[]
+			pieceComponent.m_placeEffect = new EffectListRef(new string[]
 			{
 				"vfx_Place_wood_pole",
 				"sfx_build_hammer_metal"
@@ -459,10 +459,10 @@ public static class Assets
 
 			piece.Snapshot(1.3f);
 
-			var piecePiece = piece.Prefab.GetComponent<Piece>();
+			var pieceComponent = piece.Prefab.GetComponent<Piece>();
 			var wearntear = piece.Prefab.GetComponent<WearNTear>();
 
-			piecePiece.m_placeEffect = new EffectListRef(new string[]
+			pieceComponent.m_placeEffect = new EffectListRef(new string[]
 			{
 				"vfx_Place_stone_wall_2x1",
 				"sfx_build_hammer_stone"
@@ -495,10 +495,10 @@ public static class Assets
 
 			piece.Snapshot(1.3f);
 
-			var piecePiece = piece.Prefab.GetComponent<Piece>();
+			var pieceComponent = piece.Prefab.GetComponent<Piece>();
 			var wearntear = piece.Prefab.GetComponent<WearNTear>();
 
-			piecePiece.m_placeEffect = new EffectListRef(new string[]
+			pieceComponent.m_placeEffect = new EffectListRef(new string[]
 			{
 				"vfx_Place_stone_wall_2x1",
 				"sfx_build_hammer_stone"
@@ -533,10 +533,10 @@ public static class Assets
 
 			piece.Snapshot(1.3f);
 
-			var piecePiece = piece.Prefab.GetComponent<Piece>();
+			var pieceComponent = piece.Prefab.GetComponent<Piece>();
 			var wearntear = piece.Prefab.GetComponent<WearNTear>();
 
-			piecePiece.m_placeEffect = new EffectListRef(new string[]
+			pieceComponent.m_placeEffect = new EffectListRef(new string[]
 			{
 				"vfx_Place_stone_wall_2x1",
 				"sfx_build_hammer_stone"
@@ -571,10 +571,10 @@ public static class Assets
 
 			piece.Snapshot(1.3f);
 
-			var piecePiece = piece.Prefab.GetComponent<Piece>();
+			var pieceComponent = piece.Prefab.GetComponent<Piece>();
 			var wearntear = piece.Prefab.GetComponent<WearNTear>();
 
-			piecePiece.m_placeEffect = new EffectListRef(new string[]
+			pieceComponent.m_placeEffect = new EffectListRef(new string[]
 			{
 				"vfx_Place_stone_wall_2x1",
 				"sfx_build_hammer_stone"
@@ -610,10 +610,10 @@ public static class Assets
 
 			piece.Snapshot(1.3f);
 
-			var piecePiece = piece.Prefab.GetComponent<Piece>();
+			var pieceComponent = piece.Prefab.GetComponent<Piece>();
 			var wearntear = piece.Prefab.GetComponent<WearNTear>();
 
-			piecePiece.m_placeEffect = new EffectListRef(new string[]
+			pieceComponent.m_placeEffect = new EffectListRef(new string[]
 			{
 				"vfx_Place_stone_wall_2x1",
 				"sfx_build_hammer_stone"
@@ -649,10 +649,10 @@ public static class Assets
 
 			piece.Snapshot(1.3f);
 
-			var piecePiece = piece.Prefab.GetComponent<Piece>();
+			var pieceComponent = piece.Prefab.GetComponent<Piece>();
 			var wearntear = piece.Prefab.GetComponent<WearNTear>();
 
-			piecePiece.m_placeEffect = new EffectListRef(new string[]
+			pieceComponent.m_placeEffect = new EffectListRef(new string[]
 			{
 				"vfx_Place_stone_wall_2x1",
 				"sfx_build_hammer_stone"
@@ -688,10 +688,10 @@ public static class Assets
 
 			piece.Snapshot(1.3f);
 
-			var piecePiece = piece.Prefab.GetComponent<Piece>();
+			var pieceComponent = piece.Prefab.GetComponent<Piece>();
 			var wearntear = piece.Prefab.GetComponent<WearNTear>();
 
-			piecePiece.m_placeEffect = new EffectListRef(new string[]
+			pieceComponent.m_placeEffect = new EffectListRef(new string[]
 			{
 				"vfx_Place_stone_wall_2x1",
 				"sfx_build_hammer_stone"
@@ -726,10 +726,10 @@ public static class Assets
 
 			piece.Snapshot(1.3f);
 
-			var piecePiece = piece.Prefab.GetComponent<Piece>();
+			var pieceComponent = piece.Prefab.GetComponent<Piece>();
 			var wearntear = piece.Prefab.GetComponent<WearNTear>();
 
-			piecePiece.m_placeEffect = new EffectListRef(new string[]
+			pieceComponent.m_placeEffect = new EffectListRef(new string[]
 			{
 				"vfx_Place_stone_wall_2x1",
 				"sfx_build_hammer_stone"
@@ -765,10 +765,10 @@ public static class Assets
 
 			piece.Snapshot(1.3f);
 
-			var piecePiece = piece.Prefab.GetComponent<Piece>();
+			var pieceComponent = piece.Prefab.GetComponent<Piece>();
 			var wearntear = piece.Prefab.GetComponent<WearNTear>();
 
-			piecePiece.m_placeEffect = new EffectListRef(new string[]
+			pieceComponent.m_placeEffect = new EffectListRef(new string[]
 			{
 				"vfx_Place_stone_wall_2x1",
 				"sfx_build_hammer_stone"
@@ -800,10 +800,10 @@ public static class Assets
 
 			piece.Snapshot(1.3f);
 
-			var piecePiece = piece.Prefab.GetComponent<Piece>();
+			var pieceComponent = piece.Prefab.GetComponent<Piece>();
 			var wearntear = piece.Prefab.GetComponent<WearNTear>();
 
-			piecePiece.m_placeEffect = new EffectListRef(new string[]
+			pieceComponent.m_placeEffect = new EffectListRef(new string[]
 			{
 				"vfx_Place_wood_pole",
 				"sfx_build_hammer_metal"
@@ -834,10 +834,10 @@ public static class Assets
 
 		piece.Snapshot(1.3f);
 
-		var piecePiece = piece.Prefab.GetComponent<Piece>();
+		var pieceComponent = piece.Prefab.GetComponent<Piece>();
 		var wearntear = piece.Prefab.GetComponent<WearNTear>();
 
-		piecePiece.m_placeEffect = new EffectListRef(new string[]
+		pieceComponent.m_placeEffect = new EffectListRef(new string[]
 		{
 			"vfx_Place_wood_pole",
 			"sfx_build_hammer_metal"
@@ -876,10 +876,10 @@ public static class Assets
 
 		Assets.brazier.Snapshot(1.3f);
 
-		var piecePiece = Assets.brazier.Prefab.GetComponent<Piece>();
+		var pieceComponent = Assets.brazier.Prefab.GetComponent<Piece>();
 		var wearntear = Assets.brazier.Prefab.GetComponent<WearNTear>();
 
-		piecePiece.m_placeEffect = new EffectListRef(new string[]
+		pieceComponent.m_placeEffect = new EffectListRef(new string[]
 		{
 			"vfx_Place_wood_pole",
 			"sfx_build_hammer_metal"
