@@ -1,9 +1,7 @@
-using HarmonyLib;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using PieceManager;
-using BepInEx;
 
 namespace WhiteCastle;
 
